@@ -39,9 +39,9 @@ while ((line = Console.ReadLine()) != null)
     {
         Run(words[0], words.Skip(1).ToArray());
     }
-    catch (Exception e) when (e is InvalidOperationException or FormatException or IndexOutOfRangeException)
+    catch (Exception e)
     {
-        Console.WriteLine(e is IndexOutOfRangeException ? $"{words[0]}: missing argument" : e.Message);
+        Console.WriteLine($"{words[0]}: {e.Message}");
     }
 }
 
@@ -50,7 +50,7 @@ void Run(string command, string[] args)
     switch (command)
     {
         case "give":
-            Console.WriteLine(inventory.TryAddItems(ItemType(args[0]), Count(args)) ? $"{Count(args)} {args[0]} given" : "no room in the inventory");
+            Console.WriteLine(inventory.TryAddItems(Find(args[0], "Item"), Count(args)) ? $"{Count(args)} {args[0]} given" : "no room in the inventory");
             break;
         case "skill":
             user.Skills[Find(args[0], "Skill")] = int.Parse(args[1]);
@@ -62,7 +62,7 @@ void Run(string command, string[] args)
         case "place":
             if (barrel != null || !inventory.TryRemoveItem(typeof(FireBarrelItem)))
             {
-                throw new InvalidOperationException(barrel != null ? "a barrel is already placed" : "no Fire Barrel in the inventory");
+                throw Refusal(barrel != null ? "a barrel is already placed" : "no Fire Barrel in the inventory");
             }
             barrel = Item.Get<FireBarrelItem>().Place();
             var fuel = barrel.GetComponent<FuelSupplyComponent>();
@@ -72,21 +72,21 @@ void Run(string command, string[] args)
                 $"{chimney.Name}: {Item.Get(chimney.LiquidType).FriendlyName} out at {chimney.Output.Offset}");
             break;
         case "fuel":
-            var type = ItemType(args[0]);
-            if (!inventory.TryRemoveItems(type, Count(args)))
+            var (type, count) = (Find(args[0], "Item"), Count(args));
+            if (!inventory.TryRemoveItems(type, count))
             {
-                throw new InvalidOperationException($"not {Count(args)} {args[0]} in the inventory");
+                throw Refusal($"not {count} {args[0]} in the inventory");
             }
-            if (!Barrel().GetComponent<FuelSupplyComponent>().Inventory.TryAddItems(type, Count(args)))
+            if (!Barrel().GetComponent<FuelSupplyComponent>().Inventory.TryAddItems(type, count))
             {
-                inventory.TryAddItems(type, Count(args));
-                throw new InvalidOperationException($"the fuel supply does not take {args[0]}");
+                inventory.TryAddItems(type, count);
+                throw Refusal($"the fuel supply does not take {args[0]}");
             }
-            Console.WriteLine($"{Count(args)} {args[0]} in the fuel supply");
+            Console.WriteLine($"{count} {args[0]} in the fuel supply");
             break;
         case "select":
             inventory.Toolbar.SelectedStack = args.Length == 0 ? null
-                : inventory.Stacks.Find(x => x.Item?.Type == ItemType(args[0])) ?? throw new InvalidOperationException($"no {args[0]} in the inventory");
+                : inventory.Stacks.Find(x => x.Item?.Type == Find(args[0], "Item")) ?? throw Refusal($"no {args[0]} in the inventory");
             Console.WriteLine(args.Length == 0 ? "empty hand" : $"{args[0]} selected");
             break;
         case "left":
@@ -111,26 +111,27 @@ void Run(string command, string[] args)
         case "inv":
             foreach (var stack in inventory.Stacks.Where(x => x.Item != null))
             {
-                Console.WriteLine($"{stack.Quantity} {stack.Item.FriendlyName}{(stack == inventory.Toolbar.SelectedStack ? " (selected)" : "")}");
+                Console.WriteLine($"{stack.Quantity} {stack.Item.FriendlyName}");
             }
             break;
         default:
-            throw new InvalidOperationException($"unknown command: {command}");
+            throw Refusal("unknown command");
     }
 }
 
 void Craft(string name)
 {
     var recipe = CraftingComponent.Recipes.GetValueOrDefault(typeof(AnvilObject))?.Find(x => x.FriendlyName == name)
-        ?? throw new InvalidOperationException($"no recipe {name} at the anvil");
+        ?? throw Refusal($"no recipe {name} at the anvil");
     var requires = recipe.GetType().GetCustomAttributes<RequiresSkillAttribute>().FirstOrDefault(x => user.Skills.GetValueOrDefault(x.SkillType) < x.Level);
     if (requires != null)
     {
-        throw new InvalidOperationException($"{name} needs {requires.SkillType.Name[..^"Skill".Length]} level {requires.Level}");
+        throw Refusal($"{name} needs {requires.SkillType.Name[..^"Skill".Length]} level {requires.Level}");
     }
+    var ingredients = string.Join(", ", recipe.Ingredients.Select(x => $"{Amount(x)} {x.Item.FriendlyName}"));
     if (recipe.Ingredients.Any(x => inventory.TotalNumberOfItems(x.Item.Type) < Amount(x)))
     {
-        throw new InvalidOperationException($"{name} needs {string.Join(", ", recipe.Ingredients.Select(x => $"{Amount(x)} {x.Item.FriendlyName}"))}");
+        throw Refusal($"{name} needs {ingredients}");
     }
     foreach (var ingredient in recipe.Ingredients)
     {
@@ -140,18 +141,18 @@ void Craft(string name)
     {
         inventory.TryAddItems(product.Item.Type, Amount(product));
     }
-    Console.WriteLine($"crafted {name} from {string.Join(", ", recipe.Ingredients.Select(x => $"{Amount(x)} {x.Item.FriendlyName}"))} in {recipe.CraftMinutes.GetCurrentValue(user)} minutes");
+    Console.WriteLine($"crafted {name} from {ingredients} in {recipe.CraftMinutes.GetCurrentValue(user)} minutes");
 }
 
 int Amount(CraftingElement element) => (int)Math.Ceiling(element.Quantity.GetCurrentValue(user));
 
 int Count(string[] args, int index = 1) => args.Length > index ? int.Parse(args[index]) : 1;
 
-Type Find(string name, string suffix) => types.Find(x => x.Name == name + suffix) ?? throw new InvalidOperationException($"unknown {suffix.ToLowerInvariant()}: {name}");
+Type Find(string name, string suffix) => types.Find(x => x.Name == name + suffix) ?? throw Refusal($"unknown {suffix.ToLowerInvariant()}: {name}");
 
-Type ItemType(string name) => Find(name, "Item");
+Exception Refusal(string text) => new InvalidOperationException(text);
 
-FireBarrelObject Barrel() => barrel ?? throw new InvalidOperationException("no barrel is placed");
+FireBarrelObject Barrel() => barrel ?? throw Refusal("no barrel is placed");
 
 InteractionContext Context(Dictionary<string, object> parameters) =>
     new() { Player = player, SelectedItem = inventory.Toolbar.SelectedStack?.Item, Parameters = parameters };

@@ -39,11 +39,8 @@ namespace Eco.Gameplay.Components
 
         public static void AddRecipe(Type tableType, Recipe recipe)
         {
-            lock (Recipes)
-            {
-                Recipes.TryAdd(tableType, new List<Recipe>());
-                Recipes[tableType].Add(recipe);
-            }
+            Recipes.TryAdd(tableType, new List<Recipe>());
+            Recipes[tableType].Add(recipe);
         }
     }
 }
@@ -69,7 +66,6 @@ namespace Eco.Gameplay.Pipes.LiquidComponents
     {
         public string Name { get; } = name;
         public Type LiquidType { get; } = liquidType;
-        public int Capacity { get; } = capacity;
     }
 
     /// <summary>A tank that makes its liquid at a rate and lets it out at the output block.</summary>
@@ -77,14 +73,10 @@ namespace Eco.Gameplay.Pipes.LiquidComponents
         : LiquidTank(name, liquidType, capacity)
     {
         public BlockOccupancy Output { get; } = output;
-        public float Rate { get; } = rate;
     }
 }
 
 namespace Eco.Gameplay.Pipes.Gases
 {
-    public class SmogItem : Item
-    {
-        public override string FriendlyName => "Smog";
-    }
+    public class SmogItem : Item { }
 }

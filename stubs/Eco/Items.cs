@@ -1,4 +1,6 @@
 // Stand-in for the Eco game server: items, stacks, inventories and the players that hold them.
+using System.Collections.Concurrent;
+using System.Text.RegularExpressions;
 using Eco.Gameplay.Objects;
 using Eco.Shared.Services;
 
@@ -6,23 +8,13 @@ namespace Eco.Gameplay.Items
 {
     public abstract class Item
     {
-        private static readonly Dictionary<Type, Item> instances = new();
+        private static readonly ConcurrentDictionary<Type, Item> instances = new();
 
         public static T Get<T>() where T : Item => (T)Get(typeof(T));
+        public static Item Get(Type type) => instances.GetOrAdd(type, x => (Item)Activator.CreateInstance(x));
 
-        public static Item Get(Type type)
-        {
-            lock (instances)
-            {
-                if (!instances.TryGetValue(type, out var item))
-                {
-                    instances[type] = item = (Item)Activator.CreateInstance(type);
-                }
-                return item;
-            }
-        }
-
-        public virtual string FriendlyName => this.Type.Name;
+        /// <summary>The class name without "Item", in words: IronIngotItem is "Iron Ingot".</summary>
+        public virtual string FriendlyName => Regex.Replace(this.Type.Name[..^4], "(?<=.)([A-Z])", " $1");
         public virtual string Description => string.Empty;
         /// <summary>Weight of one item in grams.</summary>
         public virtual float Weight => 0;

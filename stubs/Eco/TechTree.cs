@@ -5,13 +5,13 @@ using Eco.Gameplay.Skills;
 
 namespace Eco.Mods.TechTree
 {
-    public class ArrowItem : Item { public override string FriendlyName => "Arrow"; public override float Weight => 100; }
-    public class BoardItem : Item { public override string FriendlyName => "Board"; public override float Weight => 1000; }
-    public class CharcoalItem : Item { public override string FriendlyName => "Charcoal"; public override float Weight => 1000; }
-    public class CoalItem : Item { public override string FriendlyName => "Coal"; public override float Weight => 1000; }
-    public class LogItem : Item { public override string FriendlyName => "Log"; public override float Weight => 10000; }
-    public class LumberItem : Item { public override string FriendlyName => "Lumber"; public override float Weight => 1000; }
-    public class IronIngotItem : Item { public override string FriendlyName => "Iron Ingot"; public override float Weight => 2000; }
+    public class ArrowItem : Item { public override float Weight => 100; }
+    public class BoardItem : Item { public override float Weight => 1000; }
+    public class CharcoalItem : Item { public override float Weight => 1000; }
+    public class CoalItem : Item { public override float Weight => 1000; }
+    public class LogItem : Item { public override float Weight => 10000; }
+    public class LumberItem : Item { public override float Weight => 1000; }
+    public class IronIngotItem : Item { public override float Weight => 2000; }
 
     public class AnvilObject : WorldObject { }
 
