@@ -34,7 +34,6 @@ namespace Eco.Gameplay.Components
 
     public class CraftingComponent
     {
-        /// <summary>The recipes registered at each crafting table type.</summary>
         public static Dictionary<Type, List<Recipe>> Recipes { get; } = new();
 
         public static void AddRecipe(Type tableType, Recipe recipe)
@@ -68,7 +67,6 @@ namespace Eco.Gameplay.Pipes.LiquidComponents
         public Type LiquidType { get; } = liquidType;
     }
 
-    /// <summary>A tank that makes its liquid at a rate and lets it out at the output block.</summary>
     public class LiquidProducer(string name, Type liquidType, int capacity, BlockOccupancy? input, BlockOccupancy output, float rate, float pressure)
         : LiquidTank(name, liquidType, capacity)
     {

@@ -16,14 +16,12 @@ namespace Eco.Gameplay.Items
         /// <summary>The class name without "Item", in words: IronIngotItem is "Iron Ingot".</summary>
         public virtual string FriendlyName => Regex.Replace(this.Type.Name[..^4], "(?<=.)([A-Z])", " $1");
         public virtual string Description => string.Empty;
-        /// <summary>Weight of one item in grams.</summary>
         public virtual float Weight => 0;
         public Type Type => this.GetType();
     }
 
     public class WorldObjectItem<T> : Item where T : WorldObject, new()
     {
-        /// <summary>Creates the object in the world and sets it up.</summary>
         public T Place()
         {
             var worldObject = new T();
