@@ -12,7 +12,7 @@ namespace Eco.Gameplay.Objects
         public Type Type { get; } = type;
     }
 
-    public struct BlockOccupancy(Vector3i offset, Type blockType)
+    public class BlockOccupancy(Vector3i offset, Type blockType)
     {
         public Vector3i Offset { get; set; } = offset;
         public Type BlockType { get; set; } = blockType;

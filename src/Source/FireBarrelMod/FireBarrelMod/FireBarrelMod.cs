@@ -57,7 +57,8 @@ namespace Eco.Mods.TechTree
 
             WorldObject.AddOccupancyList(typeof(FireBarrelObject), new BlockOccupancy[]
             {
-                new BlockOccupancy(new Vector3i(0,0,0), typeof(WorldObjectBlock))
+                new BlockOccupancy(new Vector3i(0,0,0), typeof(WorldObjectBlock)),
+                new BlockOccupancy(new Vector3i(0,2,0), typeof(WorldObjectBlock)) { Name = "ChimneyOut" }
             });
         }
 
